@@ -71,6 +71,8 @@ public class DrawBezierCurve : MonoBehaviour
 
     private void Update()
     {
+        if (Points_Have_Change())
+            Set_Bezier_Curve();
         // Spawning needs more than ten curve samples so the fixed index ranges in Get_Spawn_Points
         // stay inside the list.
         if (!isSetOff && nrCarsToSpawn > 0 && currentCars.Count == 0 && bezierCurvePoints.Count > 10)
@@ -243,6 +245,7 @@ public class DrawBezierCurve : MonoBehaviour
         return result;
     }
 
+    [ContextMenu("Add Point")]
     private void Add_Point()
     {
         GameObject point = new GameObject();
@@ -262,6 +265,7 @@ public class DrawBezierCurve : MonoBehaviour
         points.Add(pointTransform);
     }
 
+    [ContextMenu("Remove Point")]
     private void Remove_Point()
     {
         if (points.Count > 0)
@@ -280,6 +284,7 @@ public class DrawBezierCurve : MonoBehaviour
         }
     }
 
+    [ContextMenu("Remove All Bezier Points")]
     private void Remove_All_Bezier_Points()
     {
         bezierCurvePoints.Clear();

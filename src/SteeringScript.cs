@@ -145,8 +145,8 @@ public class SteeringScript : MonoBehaviour
                     // same sign, so the wheel can be turned back but not past the stop.
                     if (Mathf.Abs(angle) == maxAngle)
                     {
-                        int sign = angle >= 9 ? 1 : -1;
-                        int signTmp = lastestAngle + angleTmp >= 9 ? 1 : -1;
+                        int sign = angle >= 0 ? 1 : -1;
+                        int signTmp = lastestAngle + angleTmp >= 0 ? 1 : -1;
 
                         if (sign == signTmp)
                         {
