@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public static class Engine {
-		public const float frameTime = 0.02f;
+		internal const float frameTime = 0.02f;
 		/// <summary>The builder of each scene, by name, as Application.LoadLevel finds it.</summary>
 		public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly List<GameObject> objects = new List<GameObject>();

@@ -7,7 +7,6 @@ namespace UnityEngine {
 		public float x, y;
 		public Vector2 (float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero => new Vector2(0, 0);
-		public float magnitude => (float)Math.Sqrt(x * x + y * y);
 		public static float Angle (Vector2 a, Vector2 b) { return Vector3.Angle(a, b); }
 		public static Vector2 operator - (Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static implicit operator Vector3 (Vector2 v) { return new Vector3(v.x, v.y, 0); }
@@ -19,7 +18,7 @@ namespace UnityEngine {
 		public float x, y, z;
 		public Vector3 (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 zero => new Vector3(0, 0, 0);
-		public static Vector3 one => new Vector3(1, 1, 1);
+		internal static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 forward => new Vector3(0, 0, 1);
 		public static Vector3 back => new Vector3(0, 0, -1);
 		public static Vector3 left => new Vector3(-1, 0, 0);
@@ -27,7 +26,7 @@ namespace UnityEngine {
 		public static Vector3 up => new Vector3(0, 1, 0);
 		public static Vector3 down => new Vector3(0, -1, 0);
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+		internal Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
 		public static float Dot (Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
@@ -60,8 +59,8 @@ namespace UnityEngine {
 	/// A unit rotation. Euler angles apply z, then x, then y.
 	/// </summary>
 	public struct Quaternion {
-		public float x, y, z, w;
-		public Quaternion (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		internal float x, y, z, w;
+		internal Quaternion (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
 		internal static Quaternion AngleAxis (float angle, Vector3 axis) {
@@ -111,7 +110,6 @@ namespace UnityEngine {
 		public static float Abs (float f) { return Math.Abs(f); }
 		public static int Abs (int i) { return Math.Abs(i); }
 		public static float Pow (float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Min (float a, float b) { return Math.Min(a, b); }
 		public static int Min (int a, int b) { return Math.Min(a, b); }
 		internal static float Clamp01 (float t) { return Math.Clamp(t, 0, 1); }
 		internal static float Repeat (float t, float length) { return Math.Clamp(t - (float)Math.Floor(t / length) * length, 0, length); }
@@ -138,8 +136,8 @@ namespace UnityEngine {
 	}
 
 	public struct Color {
-		public float r, g, b, a;
-		public Color (float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1; }
+		internal float r, g, b, a;
+		internal Color (float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1; }
 		public static Color red => new Color(1, 0, 0);
 		public static Color blue => new Color(0, 0, 1);
 		public static Color cyan => new Color(0, 1, 1);

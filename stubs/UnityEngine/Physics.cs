@@ -43,14 +43,14 @@ namespace UnityEngine {
 	}
 
 	public struct Ray {
-		public Vector3 origin, direction;
-		public Ray (Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+		internal Vector3 origin, direction;
+		internal Ray (Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 	}
 
 	public struct RaycastHit {
 		public Transform transform;
 		public Vector3 point;
-		public float distance;
+		internal float distance;
 	}
 
 	public static class Physics {

@@ -119,7 +119,7 @@ namespace UnityEngine {
 
 		public void Play (string stateName) { state = stateName; }
 		public void SetFloat (string name, float value) { floats[name] = value; }
-		public float GetFloat (string name) { return floats.TryGetValue(name, out float v) ? v : 0; }
+		float GetFloat (string name) { return floats.TryGetValue(name, out float v) ? v : 0; }
 
 		void Update () {
 			if (motionParameter != null)
