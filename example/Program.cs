@@ -47,8 +47,8 @@ public static class Commands {
 					break;
 				default: output.WriteLine("unknown command: " + w[0]); break;
 			}
-		} catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException) {
-			output.WriteLine(e.Message);
+		} catch (Exception e) {
+			output.WriteLine((e.InnerException ?? e).Message);
 		}
 	}
 
@@ -95,6 +95,6 @@ public static class Commands {
 			return o == null ? "null" : o.name;
 		if (value is IEnumerable items && !(value is string))
 			return "[" + string.Join(", ", items.Cast<object>().Select(Show)) + "]";
-		return Convert.ToString(value, CultureInfo.InvariantCulture) ?? "null";
+		return Convert.ToString(value, CultureInfo.InvariantCulture)?.Replace("\n", "\\n") ?? "null";
 	}
 }

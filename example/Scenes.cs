@@ -65,7 +65,7 @@ public static class Scenes {
 		menu.textValueSliderCarCameraDistance = Add<Text>("CarCameraDistanceValue", settings);
 		menu.textValueSliderCarCameraHeight = Add<Text>("CarCameraHeightValue", settings);
 
-		GameObject update = Obj("UpdateValue", settings);
+		GameObject update = Obj("UpdateValue", canvas);
 		update.AddComponent<Slider>();
 		update.AddComponent<UpdateValue>().text = update.AddComponent<Text>();
 	}
@@ -126,7 +126,7 @@ public static class Scenes {
 			audio.crashSound = crash;
 			audio.personHitSound = personHit;
 			audio.skidSound = skid;
-			audio.skidMat = new Material();
+			audio.skidMat = new Material { name = "skidMat" };
 			main.carsToInstantiate.Add(Engine.Prefab(taxi));
 		}
 
