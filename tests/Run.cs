@@ -1,21 +1,20 @@
 // Test helpers: the engine's state is static, so tests run one at a time, each on a fresh launch
 // of the example's scenes driven by its own command runner.
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 static class Run {
-	/// <summary>A first launch: no saved PlayerPrefs, the Menu scene built.</summary>
+	/// <summary>A first launch: no saved PlayerPrefs, no input, the Menu scene built.</summary>
 	public static void Launch () {
 		File.Delete(PlayerPrefs.file);
 		UnityEngine.Advertisements.Advertisement.SetReady(false);
-		Input.SetAxis("Vertical", 0);
-		Input.SetAxis("Horizontal", 0);
-		Input.touches.Clear();
-		Input.SetMouseButton(false);
+		Commands("axis Vertical 0", "axis Horizontal 0", "untouch", "release", "tilt 0");
 		Scenes.Register();
 		Engine.Launch("Menu");
 	}
@@ -33,5 +32,16 @@ static class Run {
 		return output.ToString();
 	}
 
-	public static T Get<T> (string name) { return Engine.sceneObjects.First(g => g.name == name).GetComponent<T>(); }
+	/// <summary>Runs frames until the condition holds, at most max of them.</summary>
+	public static bool Until (Func<bool> condition, int max) {
+		for (int i = 0; i < max && !condition(); i++)
+			Engine.Frame();
+		return condition();
+	}
+
+	public static GameObject Find (string name) { return Engine.sceneObjects.FirstOrDefault(g => g.name == name); }
+	public static T Get<T> (string name) { return Find(name).GetComponent<T>(); }
+	public static string Text (string name) { return Get<Text>(name).text; }
+	public static MainScript Main => Camera.main.GetComponent<MainScript>();
+	public static GameObject Taxi => Main.car;
 }
