@@ -1,6 +1,8 @@
 // The example's two scenes, built in code as Unity's scene files would hold them: the least that
 // lets every job run, with blank placeholders for art.
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,7 +26,11 @@ public static class Scenes {
 		g.SetActive(false);
 		return g;
 	}
-	static Sprite Art (string name) { return new Sprite { name = name }; }
+	/// <summary>Gives each Sprite field of the script a blank sprite named after the field.</summary>
+	static void BlankArt (MonoBehaviour script) {
+		foreach (FieldInfo f in script.GetType().GetFields().Where(f => f.FieldType == typeof(Sprite)))
+			f.SetValue(script, new Sprite { name = f.Name });
+	}
 
 	static void Menu () {
 		GameObject camera = Obj("Camera", null, 0, 1, -20);
@@ -46,12 +52,7 @@ public static class Scenes {
 		menu.buy = Obj("Buy", cars);
 		menu.select = Obj("Select", cars);
 
-		menu.wheelNormal = Art("wheelNormal");
-		menu.wheelSelected = Art("wheelSelected");
-		menu.arrowsNormal = Art("arrowsNormal");
-		menu.arrowsSelected = Art("arrowsSelected");
-		menu.accelerometerNormal = Art("accelerometerNormal");
-		menu.accelerometerSelected = Art("accelerometerSelected");
+		BlankArt(menu);
 		menu.wheelSteering = Add<Image>("WheelSteering", settings);
 		menu.arrowsSteering = Add<Image>("ArrowsSteering", settings);
 		menu.accelerometerSteering = Add<Image>("AccelerometerSteering", settings);
@@ -90,16 +91,7 @@ public static class Scenes {
 		steering.leftBtn = Add<Image>("LeftArrow", canvas).gameObject;
 		steering.rightBtn = Add<Image>("RightArrow", canvas).gameObject;
 		steering.timeWheelRotate = 2;
-		steering.wheelNormal = Art("wheelNormal");
-		steering.WheelTransparent = Art("wheelTransparent");
-		steering.leftNormal = Art("leftNormal");
-		steering.leftTransparent = Art("leftTransparent");
-		steering.rightNormal = Art("rightNormal");
-		steering.rightTransparent = Art("rightTransparent");
-		steering.forwardImageNormal = Art("forwardNormal");
-		steering.forwardImageTransparent = Art("forwardTransparent");
-		steering.backImageNormal = Art("backNormal");
-		steering.backImageTransparent = Art("backTransparent");
+		BlankArt(steering);
 		main.speedometer = Add<Image>("Speedometer", canvas);
 		main.range = Add<Text>("Range", canvas);
 		main.speed = Add<Text>("Speed", canvas);
