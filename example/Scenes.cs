@@ -125,6 +125,8 @@ public static class Scenes {
 		main.randomPositionCont = Obj("SpawnPoints").transform;
 		Obj("Spawn0", main.randomPositionCont, 0, 0, 0);
 		Obj("Spawn1", main.randomPositionCont, 4, 0, 0);
+		BoxCollider wall = Add<BoxCollider>("Wall", null, 2, 1.5f, -9);
+		wall.size = new Vector3(12, 3, 1);
 		main.missionCont = Obj("Missions").transform;
 		Mission("Mission0", main.missionCont, new Vector3(2, 0, 12), new Vector3(2, 0, 40));
 		Mission("Mission1", main.missionCont, new Vector3(-30, 0, 12), new Vector3(-30, 0, 60));

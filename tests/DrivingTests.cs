@@ -119,9 +119,9 @@ public class DrivingTests {
 		Run.Game();
 		Run.Commands("frames 5");
 		Vector3 before = Camera.main.transform.position;
-		BoxCollider wall = new GameObject("Wall").AddComponent<BoxCollider>();
-		wall.transform.position = before + new Vector3(0.5f, 0.4f, 0);
-		wall.size = new Vector3(0.2f, 1.2f, 40);
+		Transform wall = Run.Find("Wall").transform;
+		wall.position = before + new Vector3(0, 1.9f, 0);
+		wall.rotation = Quaternion.Euler(0, 90, 0);
 		Run.Commands("axis Vertical 1", "frames 50");
 		Assert.True(Run.Taxi.transform.position.z > 1);
 		Assert.True(Camera.main.transform.position == before);
@@ -158,8 +158,7 @@ public class DrivingTests {
 	public void ACrashLeavesACrashSoundAndAHitPersonAPersonHitSoundForThreeSeconds () {
 		Run.Game();
 		Transform taxi = Run.Taxi.transform;
-		new GameObject("Wall").AddComponent<BoxCollider>().transform.position = taxi.position + new Vector3(0, 0, 5);
-		Run.Commands("axis Vertical 1", "frames 100");
+		Run.Commands("axis Vertical -1", "frames 160");
 		Assert.NotNull(Run.Find("CrashSound(Clone)"));
 		Run.Commands("axis Vertical 0", "frames 150");
 		Assert.Null(Run.Find("CrashSound(Clone)"));
