@@ -138,9 +138,8 @@ namespace UnityEngine {
 					Send(c, message, args);
 		}
 
-		internal static void StartCoroutine (MonoBehaviour owner, IEnumerator routine) { Resume(owner, routine); }
-
-		static void Resume (MonoBehaviour owner, IEnumerator routine) {
+		/// <summary>Runs the coroutine to its next yield and, if it goes on, keeps it until its wait is over.</summary>
+		internal static void Resume (MonoBehaviour owner, IEnumerator routine) {
 			if (routine.MoveNext())
 				routines.Add((owner, routine, frame + (routine.Current is WaitForSeconds w ? Frames(w.seconds) : 1)));
 		}

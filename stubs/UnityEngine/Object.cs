@@ -101,7 +101,7 @@ namespace UnityEngine {
 	}
 
 	public class MonoBehaviour : Behaviour {
-		public void StartCoroutine (IEnumerator routine) { Engine.StartCoroutine(this, routine); }
+		public void StartCoroutine (IEnumerator routine) { Engine.Resume(this, routine); }
 	}
 
 	public class Transform : Component {
