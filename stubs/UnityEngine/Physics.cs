@@ -126,12 +126,14 @@ namespace UnityEngine {
 
 		static void Contacts () {
 			List<BoxCollider> boxes = Active<BoxCollider>().ToList();
+			Vector3[] min = new Vector3[boxes.Count], max = new Vector3[boxes.Count];
+			for (int i = 0; i < boxes.Count; i++)
+				Bounds(boxes[i], out min[i], out max[i]);
 			HashSet<(BoxCollider, BoxCollider, bool)> now = new HashSet<(BoxCollider, BoxCollider, bool)>();
 			List<(BoxCollider a, BoxCollider b, bool trigger, Vector3 point)> begun = new List<(BoxCollider, BoxCollider, bool, Vector3)>();
 			for (int i = 0; i < boxes.Count; i++)
 				for (int j = i + 1; j < boxes.Count; j++) {
-					Bounds(boxes[i], out Vector3 aMin, out Vector3 aMax);
-					Bounds(boxes[j], out Vector3 bMin, out Vector3 bMax);
+					Vector3 aMin = min[i], aMax = max[i], bMin = min[j], bMax = max[j];
 					if (aMin.x > bMax.x || bMin.x > aMax.x || aMin.y > bMax.y || bMin.y > aMax.y || aMin.z > bMax.z || bMin.z > aMax.z)
 						continue;
 					var pair = (boxes[i], boxes[j], boxes[i].isTrigger || boxes[j].isTrigger);
