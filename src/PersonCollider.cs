@@ -23,8 +23,7 @@ public class PersonCollider : MonoBehaviour
 
         if (rigidBody == null)
         {
-            Awake();
-            return;
+            rigidBody = GetComponent<Rigidbody>();
         }
 
         rigidBody.isKinematic = true;

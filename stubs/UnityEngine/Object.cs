@@ -46,9 +46,12 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// A RectTransform added to a new object takes the place of its Transform.
+		/// A RectTransform added to a new object takes the place of its Transform. A second
+		/// Rigidbody is not added: null is returned, as Unity does.
 		/// </summary>
 		public T AddComponent<T> () where T : Component, new() {
+			if (typeof(T) == typeof(Rigidbody) && GetComponent<Rigidbody>() != null)
+				return null;
 			T c = new T();
 			Attach(c);
 			Engine.Wake(this);
