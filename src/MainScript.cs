@@ -170,7 +170,8 @@ public class MainScript : MonoBehaviour
 
         Move_Out_TakePassengerPanel();
         missionTaken = missionToTake;
-        Destroy(missionToTake.person);
+        missionToTake.person.SetActive(false);
+        missionToTake.person = null;
         missionToTake = null;
 
         missionTaken.Set_Active_ParticleSystem_EndPosition(true);
@@ -207,7 +208,7 @@ public class MainScript : MonoBehaviour
         }
         else
         {
-            PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins") + lastMissionCost);
+            PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins", 50) + lastMissionCost);
 
             StartCoroutine(Change_Coins(playerCoinsText, PlayerPrefs.GetInt("Coins")));
         }
@@ -221,7 +222,7 @@ public class MainScript : MonoBehaviour
             yield return null;
         }
 
-        PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins") + lastMissionCost * 2);
+        PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins", 50) + lastMissionCost * 2);
 
         StartCoroutine(Change_Coins(playerCoinsText, PlayerPrefs.GetInt("Coins")));
     }
@@ -258,7 +259,7 @@ public class MainScript : MonoBehaviour
             speed.enabled = false;
         }
 
-        if (missionTaken == null && missionToTake == null)
+        if (missionTaken == null && missionToTake == null && car != null)
         {
             // A mission is offered only when none is offered or taken, and a knocked-down
             // passenger is never offered.

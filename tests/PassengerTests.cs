@@ -19,7 +19,7 @@ public class PassengerTests {
 		Assert.Contains("Distance: 28 meters", Run.Text("TakePassengerText"));
 		Assert.Equal(-405, Run.Get<RectTransform>("TakePassengerPanel").anchoredPosition.x);
 		Run.Commands("call Camera OnGoButton", "frames 1");
-		Assert.Equal(1, Run.Find("Mission0Pickup").transform.childCount);
+		Assert.All(new[] { "Mission0Person0", "Mission0Person1" }, p => Assert.False(Run.Find(p).activeSelf));
 		Assert.True(Run.Find("DirectionArrow").activeSelf);
 		Assert.True(Run.Get<ParticleSystem>("Mission0Particles").isPlaying);
 		Run.Commands(deliver.Split('|'));
@@ -44,6 +44,28 @@ public class PassengerTests {
 		Advertisement.SetReady(false);
 		Run.Commands("call Camera Watch_Ad true");
 		Assert.Equal(50 + 3 * fare, PlayerPrefs.GetInt("Coins"));
+	}
+
+	[Fact]
+	public void AGameStartedWithNoSavedCoinsPaysOnTopOfTheShownFifty () {
+		Run.Launch("Game");
+		Run.Commands((pickUp + "|call Camera OnGoButton|" + deliver).Split('|'));
+		int fare = Fare();
+		Run.Commands("call Camera Watch_Ad false", "frames " + (3 * fare + 5));
+		Assert.Equal((50 + fare).ToString(), Run.Text("Coins"));
+	}
+
+	[Fact]
+	public void APickupKeepsOfferingRidesWithItsPeople () {
+		Run.Game();
+		for (int ride = 0; ride < 3; ride++) {
+			Run.Taxi.transform.position = new Vector3(2, 0, 5);
+			Run.Commands("frames 50", "call Camera OnGoButton", "frames 1");
+			Assert.True(Run.Find("DirectionArrow").activeSelf);
+			Run.Taxi.transform.position = new Vector3(2, 0, 35);
+			Run.Commands("frames 2");
+			Assert.False(Run.Find("DirectionArrow").activeSelf);
+		}
 	}
 
 	[Fact]

@@ -10,13 +10,13 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 static class Run {
-	/// <summary>A first launch: no saved PlayerPrefs, no input, the Menu scene built.</summary>
-	public static void Launch () {
+	/// <summary>A first launch: no saved PlayerPrefs, no input, the scene (the Menu unless named) built.</summary>
+	public static void Launch (string scene = "Menu") {
 		File.Delete(PlayerPrefs.file);
 		UnityEngine.Advertisements.Advertisement.SetReady(false);
 		Commands("axis Vertical 0", "axis Horizontal 0", "untouch", "release", "tilt 0");
 		Scenes.Register();
-		Engine.Launch("Menu");
+		Engine.Launch(scene);
 	}
 
 	/// <summary>A first launch, then Start_Game from the menu.</summary>
