@@ -114,8 +114,9 @@ public class SteeringScript : MonoBehaviour
                 if (Input.touchCount > 0)
                 {
                     // The touch index is taken once per drag (the newest touch) and kept until the
-                    // touch ends, so the wheel follows one finger even if others touch later.
-                    if (lastIndexAndroid == -1)
+                    // touch ends, so the wheel follows one finger even if others touch later; if
+                    // an earlier finger lifts, the newest touch is taken again.
+                    if (lastIndexAndroid == -1 || lastIndexAndroid >= Input.touchCount)
                     {
                         lastIndexAndroid = Input.touchCount - 1;
                     }
@@ -174,7 +175,7 @@ public class SteeringScript : MonoBehaviour
             else
             {
                 // When released, the wheel turns back towards 0 at a rate scaled by car speed, so
-                // it does not return while the car is standing still.
+                // it does not return while the car is standing still; the steering follows it.
                 if (transform.rotation.eulerAngles.z <= 180)
                 {
                     float z = Mathf.MoveTowardsAngle(transform.rotation.eulerAngles.z, 0, Time.deltaTime * car.Get_Speed());
@@ -187,6 +188,7 @@ public class SteeringScript : MonoBehaviour
                     transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
                     lastestAngle = angle = transform.rotation.eulerAngles.z - 360;
                 }
+                steeringMobile = -angle / maxAngle;
 
                 lastIndexAndroid = -1;
             }
@@ -219,7 +221,7 @@ public class SteeringScript : MonoBehaviour
         {
             if (Mathf.Abs(lastestAngle + angleNew) > maxAngle)
             {
-                int sign = angle >= 0 ? 1 : -1;
+                int sign = lastestAngle + angleNew >= 0 ? 1 : -1;
                 transform.rotation = Quaternion.Euler(new Vector3(0, 0, sign * 160));
                 steeringMobile = -(sign * maxAngle) / maxAngle;
                 angle = sign * maxAngle;
@@ -258,10 +260,10 @@ public class SteeringScript : MonoBehaviour
     public void On_Click_Wheel_Down()
     {
         GetComponent<Image>().sprite = wheelNormal;
-        // The touch position below overwrites this mouse position; GetTouch throws if there are no
-        // touches.
+        // The newest touch, if there is one, overwrites this mouse position.
         firstHitPos = Input.mousePosition;
-        firstHitPos = Input.GetTouch(Input.touchCount - 1).position;
+        if (Input.touchCount > 0)
+            firstHitPos = Input.GetTouch(Input.touchCount - 1).position;
 
         rotateWheel = true;
     }

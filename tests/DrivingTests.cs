@@ -95,6 +95,24 @@ public class DrivingTests {
 	}
 
 	[Fact]
+	public void TheWheelKeepsItsFingerStopsOnTheSideTurnedToAndSteersAsItTurnsBack () {
+		Run.Launch();
+		Run.Commands("call Camera Set_Steering wheel", "call Camera Start_Game", "frames 1");
+		Input.touches.Add(new Touch { position = new Vector2(600, 100) });
+		Input.touches.Add(new Touch { position = new Vector2(250, 150) });
+		Run.Commands("call SteeringWheel On_Click_Wheel_Down", "frames 1");
+		Input.touches.RemoveAt(0);
+		Run.Commands("touch 150 250", "frames 1");
+		Transform wheel = Run.Find("SteeringWheel").transform;
+		Assert.Equal(90, wheel.eulerAngles.z, 2);
+		Run.Commands("untouch", "frames 1", "touch 250 150", "call SteeringWheel On_Click_Wheel_Down", "touch 250 141", "frames 1", "touch 167.4 248.5", "frames 1");
+		Assert.Equal(160, wheel.eulerAngles.z, 2);
+		Run.Commands("untouch", "call SteeringWheel On_Click_Wheel_Up", "axis Vertical 1", "frames 100");
+		Assert.InRange(wheel.eulerAngles.z, 1, 159);
+		Assert.Equal(-wheel.eulerAngles.z / 160, SteeringScript.steeringMobile, 3);
+	}
+
+	[Fact]
 	public void TheAccelerometerTiltSteers () {
 		Run.Launch();
 		Run.Commands("call Camera Set_Steering accelerometer", "call Camera Start_Game", "frames 1", "tilt 0.3", "frames 1");
