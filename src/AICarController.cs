@@ -50,6 +50,7 @@ public class AICarController : MonoBehaviour
 				currentLine.currentCars.Remove (this);
 				Destroy (gameObject);
 				Camera.main.GetComponent<MainScript> ().nrOfCarsInstantiated--;
+				return;
 			}
 
 		if (nextPoint != Vector3.zero && currentLine != null)

@@ -119,9 +119,9 @@ public class PersonController : MonoBehaviour {
 	}
 
 	private string Get_Random_PersonState () {
-		// The range starts at 0 and covers as many values as the enum has, so the cast never
-		// yields 2 and None can come out.
-		return ((PersonState)(Random.Range(0, System.Enum.GetValues(typeof(PersonState)).Length))).ToString();
+		// The range starts at -1 (None) and covers as many values as the enum has, so every
+		// state, None included, can come out.
+		return ((PersonState)(Random.Range(-1, System.Enum.GetValues(typeof(PersonState)).Length - 1))).ToString();
 	}
 
 }
