@@ -377,7 +377,12 @@ public class MainScript : MonoBehaviour
             }
             else if (Vector3.Distance(transform.position, pos) > minDistanceNotSpawn && m.person != null)
             {
+                // The person goes back to its pickup without the hit, collider and rigidbody that
+                // Set_Person gave it, so the next spawn starts without them.
                 m.person.gameObject.SetActive(false);
+                Destroy(m.person.GetComponent<PersonCollider>());
+                Destroy(m.person.GetComponent<BoxCollider>());
+                Destroy(m.person.GetComponent<Rigidbody>());
                 m.person = null;
             }
         }

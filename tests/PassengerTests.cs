@@ -119,5 +119,15 @@ public class PassengerTests {
 		Run.Commands("axis Vertical 0", "call Camera OnGoButton", "frames 50");
 		Assert.Equal(-605, Run.Get<RectTransform>("TakePassengerPanel").anchoredPosition.x);
 		Assert.False(Run.Find("DirectionArrow").activeSelf);
+		Run.Taxi.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		int tries = 0;
+		do {
+			Run.Taxi.transform.position = new Vector3(0, 0, -300);
+			Run.Commands("frames 2");
+			Run.Taxi.transform.position = new Vector3(2, 0, 5);
+			Run.Commands("frames 2");
+		} while (!person.gameObject.activeSelf && ++tries < 40);
+		Run.Commands("frames 50");
+		Assert.Equal(-405, Run.Get<RectTransform>("TakePassengerPanel").anchoredPosition.x);
 	}
 }
