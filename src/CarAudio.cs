@@ -33,9 +33,9 @@ public class CarAudio : MonoBehaviour {
 		for (int i = 0; i < other.contacts.Length; i++) {
 			GameObject crashObj;
 			if (other.transform.tag == "person") {
-				crashObj = Instantiate (personHitSound, other.contacts [i].point, Quaternion.identity) as GameObject;
+				crashObj = Instantiate (personHitSound, other.contacts [i].point, Quaternion.identity);
 			} else {
-				crashObj = Instantiate (crashSound, other.contacts [i].point, Quaternion.identity) as GameObject;
+				crashObj = Instantiate (crashSound, other.contacts [i].point, Quaternion.identity);
 			}
 
 			Destroy (crashObj, 3);

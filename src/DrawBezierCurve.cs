@@ -125,7 +125,7 @@ public class DrawBezierCurve : MonoBehaviour
                     angle = -angle;
                 }
                 Camera.main.GetComponent<MainScript>().nrOfCarsInstantiated++;
-                car = Instantiate(car, bezierCurvePoints[index], Quaternion.Euler(0, angle, 0)) as GameObject;
+                car = Instantiate(car, bezierCurvePoints[index], Quaternion.Euler(0, angle, 0));
                 currentCars.Add(car.GetComponent<AICarController>());
                 car.GetComponent<AICarController>().currentLine = this;
                 car.GetComponent<AICarController>().nextPoint = v1;

@@ -125,7 +125,7 @@ public class MainScript : MonoBehaviour
     {
         // Throws if "SelectedCar" is outside the range of carsToInstantiate. When the key is
         // missing it reads as 0.
-        car = Instantiate(carsToInstantiate[PlayerPrefs.GetInt("SelectedCar")]) as GameObject;
+        car = Instantiate(carsToInstantiate[PlayerPrefs.GetInt("SelectedCar")]);
 
         // The spawn index is saved in randomPerson and later passed to the passenger dropped at
         // the destination.

@@ -33,7 +33,7 @@ public class MapCamera : MonoBehaviour
             }
 
             // If the camera is more than 1 unit below height 50, it is eased back up to it.
-            if ((float)height - transform.position.y > 1)
+            if (height - transform.position.y > 1)
             {
                 transform.position = Vector3.Lerp(transform.position, new Vector3(transform.position.x, height, transform.position.z), Time.deltaTime * 2);
             }

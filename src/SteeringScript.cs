@@ -222,7 +222,7 @@ public class SteeringScript : MonoBehaviour
             if (Mathf.Abs(lastestAngle + angleNew) > maxAngle)
             {
                 int sign = lastestAngle + angleNew >= 0 ? 1 : -1;
-                transform.rotation = Quaternion.Euler(new Vector3(0, 0, sign * 160));
+                transform.rotation = Quaternion.Euler(new Vector3(0, 0, sign * maxAngle));
                 steeringMobile = -(sign * maxAngle) / maxAngle;
                 angle = sign * maxAngle;
             }
