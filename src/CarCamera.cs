@@ -62,11 +62,8 @@ public class CarCamera : MonoBehaviour
 
             // The mouse offset from the first click drives the orbit, scaled down by the
             // sensitivity; the pitch is clamped to the range -20 to 50.
-            float rotX = firstHitPos.x;
-            float rotY = firstHitPos.y;
-
-            float mouseX = (rotX - Input.mousePosition.x) / sensitivity * mulX;
-            float mouseY = (rotY - Input.mousePosition.y) / sensitivity * mulY;
+            float mouseX = (firstHitPos.x - Input.mousePosition.x) / sensitivity * mulX;
+            float mouseY = (firstHitPos.y - Input.mousePosition.y) / sensitivity * mulY;
             float newRotPivotX = lastRotationPivotX + mouseY;
             float newRotPivotY = lastRotationPivotY + mouseX;
             if (newRotPivotX <= minRotationDown)
@@ -85,9 +82,6 @@ public class CarCamera : MonoBehaviour
             Quaternion lastPivotRot = cameraPivot.transform.rotation;
             cameraPivot.transform.rotation = pivotFinalRot;
 
-            Vector3 position = transform.position;
-            float maxDist = maxDistanceFromWall;
-
             List<Vector3> DirectionsOfRays = new List<Vector3>();
             DirectionsOfRays.Add(Vector3.right);
             DirectionsOfRays.Add(Vector3.left);
@@ -98,7 +92,7 @@ public class CarCamera : MonoBehaviour
 
             // If the orbit would put the camera within 0.5 of a surface in any axis direction, the
             // previous pivot rotation is restored.
-            if (Camera_Hit_Wall(position, maxDist, DirectionsOfRays))
+            if (Camera_Hit_Wall(transform.position, maxDistanceFromWall, DirectionsOfRays))
             {
                 cameraPivot.transform.rotation = lastPivotRot;
             }
@@ -139,9 +133,6 @@ public class CarCamera : MonoBehaviour
 				// This sets the position before the wall test; either finalPosition or the last
 				// position overwrites it below.
 				transform.position = new Vector3 (position.x, currentHeight, position.z);
-				Vector3 position2 = finalPosition;
-				float maxDist = maxDistanceFromWall;
-
 				List<Vector3> DirectionsOfRays = new List<Vector3> ();
 				DirectionsOfRays.Add (Vector3.right);
 				DirectionsOfRays.Add (Vector3.left);
@@ -150,7 +141,7 @@ public class CarCamera : MonoBehaviour
 				DirectionsOfRays.Add (Vector3.up);
 				DirectionsOfRays.Add (Vector3.down);
 
-				if (Camera_Hit_Wall (position2, maxDist, DirectionsOfRays)) {
+				if (Camera_Hit_Wall (finalPosition, maxDistanceFromWall, DirectionsOfRays)) {
 					finalPosition = lastPos;
 					Debug.DrawRay (transform.position, Vector3.left, Color.cyan);
 				}
@@ -203,7 +194,7 @@ public class CarCamera : MonoBehaviour
     {
         foreach (Vector3 direction in directions)
         {
-            RaycastHit hit = new RaycastHit();
+            RaycastHit hit;
             // An infinite ray is cast, and only hits within the distance count.
             if (Physics.Raycast(objPos, direction, out hit))
             {

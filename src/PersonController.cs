@@ -50,7 +50,7 @@ public class PersonController : MonoBehaviour {
 		if(person != null && person.GetComponent<PersonCollider>() != null && person.GetComponent<PersonCollider>().wasHit == false && Vector3.Distance(person.transform.position, toGo.position) < 1f) { //Start walking to other side
 			// Swaps the target between the two ends, so the person walks back and forth between
 			// start and end.
-			toGo = toGo != startPosition ? toGo = startPosition : toGo = endPosition;
+			toGo = toGo != startPosition ? startPosition : endPosition;
 
 			/*Stop*/
 			person.GetComponent<Animator>().SetFloat("Speed_f", 0f);
