@@ -27,8 +27,8 @@ public class MenuScript : MonoBehaviour {
 	
 	public List<PanelGame> panels = new List<PanelGame>();
 	public Transform carRotate;
-	private int isOnPanel = 0;
-	private int isOnCar = 0;
+	private int currentPanel = 0;
+	private int currentCar = 0;
 	private int selectedCar = 0;
 	public List<PlayerCar> cars = new List<PlayerCar>();
 
@@ -79,16 +79,16 @@ public class MenuScript : MonoBehaviour {
 		playerCoins.text = PlayerPrefs.GetInt("Coins").ToString();
 		selectedCar = PlayerPrefs.GetInt("SelectedCar");
 		// The menu opens showing the car the player last selected.
-		isOnCar = selectedCar;
+		currentCar = selectedCar;
 
 		Init_Settings();
 		Set_Car();
 
-		cars[isOnCar].car.SetActive(true);
+		cars[currentCar].car.SetActive(true);
 
 		/*Going to the first position*/
-		transform.DOMove(panels[isOnPanel].pos, 1f).SetEase(Ease.OutExpo).SetDelay(0.5f);
-		transform.DORotate(panels[isOnPanel].euler, 1f).SetEase(Ease.OutExpo).SetDelay(0.5f);
+		transform.DOMove(panels[currentPanel].pos, 1f).SetEase(Ease.OutExpo).SetDelay(0.5f);
+		transform.DORotate(panels[currentPanel].euler, 1f).SetEase(Ease.OutExpo).SetDelay(0.5f);
 	}
 
 	void Update () {
@@ -96,18 +96,18 @@ public class MenuScript : MonoBehaviour {
 			// When the camera is more than 0.5 away from the current panel and no tween is
 			// running, it starts moving there. Change_Panel only changes the index, and this check
 			// begins the move.
-			if(Vector3.Distance(transform.position, panels[isOnPanel].pos) > 0.5f && DG.Tweening.DOTween.IsTweening(transform) == false) {
-				transform.DOMove(panels[isOnPanel].pos, 1f).SetEase(Ease.OutExpo);
-				transform.DORotate(panels[isOnPanel].euler, 1f).SetEase(Ease.OutExpo);
+			if(Vector3.Distance(transform.position, panels[currentPanel].pos) > 0.5f && DG.Tweening.DOTween.IsTweening(transform) == false) {
+				transform.DOMove(panels[currentPanel].pos, 1f).SetEase(Ease.OutExpo);
+				transform.DORotate(panels[currentPanel].euler, 1f).SetEase(Ease.OutExpo);
 			}
 			/*Activate settings*/
 			if(DG.Tweening.DOTween.IsTweening(transform) == false) {
 				// A panel is shown only once the camera has stopped, so its UI never appears
 				// during the move.
-				panels[isOnPanel].panel.SetActive(true);
+				panels[currentPanel].panel.SetActive(true);
 			}
 			/*Rotate the car*/
-			if(isOnPanel == 1) {
+			if(currentPanel == 1) {
 				carRotate.Rotate(carRotate.up, -0.5f);
 			}
 		}
@@ -172,36 +172,36 @@ public class MenuScript : MonoBehaviour {
 	public void Change_Panel (int toPanel) {
 		// Hides the panel being left. The new panel appears in Update once the camera tween has
 		// finished.
-		panels[isOnPanel].panel.SetActive(false);
-		isOnPanel = toPanel;
+		panels[currentPanel].panel.SetActive(false);
+		currentPanel = toPanel;
 	}
 
 	/*CAR*/
 	public void Next_Car () {
-		cars[isOnCar].car.SetActive(false);
-		isOnCar++;
+		cars[currentCar].car.SetActive(false);
+		currentCar++;
 		// Wraps at both ends, so with 5 cars, Next moves from 4 to 0 and Prev moves from 0 to 4.
-		isOnCar = isOnCar == cars.Count ? 0 : isOnCar;
-		cars[isOnCar].car.SetActive(true);
+		currentCar = currentCar == cars.Count ? 0 : currentCar;
+		cars[currentCar].car.SetActive(true);
 
 		Set_Car();
 	}
 	public void Prev_Car () {
-		cars[isOnCar].car.SetActive(false);
-		isOnCar--;
-		isOnCar = isOnCar == -1 ? cars.Count - 1 : isOnCar;
-		cars[isOnCar].car.SetActive(true);
+		cars[currentCar].car.SetActive(false);
+		currentCar--;
+		currentCar = currentCar == -1 ? cars.Count - 1 : currentCar;
+		cars[currentCar].car.SetActive(true);
 
 		Set_Car();
 	}
 	
 	private void Set_Car () {
-		classification.text = "Acceleration: " + cars[isOnCar].acceleration + "\nSpeed: " + cars[isOnCar].maxSpeed + "\nBrake: " + cars[isOnCar].brake + "\nPrice: " + cars[isOnCar].price;
+		classification.text = "Acceleration: " + cars[currentCar].acceleration + "\nSpeed: " + cars[currentCar].maxSpeed + "\nBrake: " + cars[currentCar].brake + "\nPrice: " + cars[currentCar].price;
 
 		// Select appears only for an owned car that isn't already selected. Buy appears only for
 		// cars the player doesn't own.
-		if(PlayerPrefs.GetString("HasCar" + isOnCar) == "true") {
-			if(selectedCar != isOnCar) {
+		if(PlayerPrefs.GetString("HasCar" + currentCar) == "true") {
+			if(selectedCar != currentCar) {
 				select.SetActive(true);
 			} else {
 				select.SetActive(false);
@@ -215,9 +215,9 @@ public class MenuScript : MonoBehaviour {
 	public void Buy_Car () {
 		// A purchase needs coins at least equal to the price, so the balance never goes below
 		// zero. Otherwise nothing changes.
-		if(PlayerPrefs.GetInt("Coins") >= cars[isOnCar].price) {
-			PlayerPrefs.SetString("HasCar" + isOnCar, "true");
-			PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins") - cars[isOnCar].price);
+		if(PlayerPrefs.GetInt("Coins") >= cars[currentCar].price) {
+			PlayerPrefs.SetString("HasCar" + currentCar, "true");
+			PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins") - cars[currentCar].price);
 			playerCoins.text = PlayerPrefs.GetInt("Coins").ToString();
 
 			Set_Car();
@@ -225,8 +225,8 @@ public class MenuScript : MonoBehaviour {
 	}
 	public void Select_Car () {
 		// Only owned cars can be selected.
-		if(PlayerPrefs.GetString("HasCar" + isOnCar) == "true") {
-			selectedCar = isOnCar;
+		if(PlayerPrefs.GetString("HasCar" + currentCar) == "true") {
+			selectedCar = currentCar;
 			PlayerPrefs.SetInt("SelectedCar", selectedCar);
 
 			Set_Car();
