@@ -26,7 +26,7 @@ public class CarCamera : MonoBehaviour
     /// When the car rolls backward faster than 0.5 along its own axis, the camera swings to face
     /// the other way.
     /// </summary>
-    private float Get_Rotation_Vector()
+    private float Get_Rotation_Angle()
     {
         if (car.InverseTransformDirection(car.GetComponent<Rigidbody>().velocity).z < -0.5f)
         {
@@ -110,7 +110,7 @@ public class CarCamera : MonoBehaviour
 			if (car != null && rotateAroundCar) {
 				Rotate_Around_Car ();
 			} else if (car != null && !rotateAroundCar) {
-				float wantedRotationAngle = Get_Rotation_Vector ();
+				float wantedRotationAngle = Get_Rotation_Angle ();
 				float finalRotation = transform.eulerAngles.y;
 				float wantedHeight = car.position.y + height;
 				float currentHeight = transform.position.y;

@@ -12,7 +12,7 @@ using UnityEngine.Advertisements;
 /// </summary>
 public class MainScript : MonoBehaviour
 {
-    private const float minDistaceMission = 10.0f;
+    private const float minDistanceMission = 10.0f;
 
     public GameObject car;
 
@@ -263,7 +263,7 @@ public class MainScript : MonoBehaviour
         {
             // A mission is offered only when none is offered or taken, and a knocked-down
             // passenger is never offered.
-            if ((missionToTake = Get_Mission_To_Take(minDistaceMission)) != null)
+            if ((missionToTake = Get_Mission_To_Take(minDistanceMission)) != null)
             {
                 if (missionToTake.person != null && missionToTake.person.GetComponent<PersonCollider>().wasHit)
                 {
@@ -280,7 +280,7 @@ public class MainScript : MonoBehaviour
         {
             // The offer is withdrawn once the car is more than 10 units from the pickup point or
             // the passenger has been hit.
-            if (Vector3.Distance(car.transform.position, missionToTake.startPosition) > minDistaceMission || missionToTake.person.GetComponent<PersonCollider>().wasHit)
+            if (Vector3.Distance(car.transform.position, missionToTake.startPosition) > minDistanceMission || missionToTake.person.GetComponent<PersonCollider>().wasHit)
             {
                 Move_Out_TakePassengerPanel();
                 missionToTake = null;
@@ -289,7 +289,7 @@ public class MainScript : MonoBehaviour
 
         // Delivery needs the car to be fully stopped (speed exactly 0) within 10 units of the
         // destination. A passenger is then spawned there.
-        if (missionTaken != null && car.GetComponent<CarController>().Get_Speed() == 0 && Vector3.Distance(car.transform.position, missionTaken.endPosition) < minDistaceMission)
+        if (missionTaken != null && car.GetComponent<CarController>().Get_Speed() == 0 && Vector3.Distance(car.transform.position, missionTaken.endPosition) < minDistanceMission)
         {
             Move_In_CongratsPanel(missionTaken.cost);
 
@@ -365,9 +365,9 @@ public class MainScript : MonoBehaviour
             {
                 // Child 0 of a mission is its pickup point, and its children are candidate people;
                 // one is picked at random.
-                Transform pTmp = m.missionRef.GetChild(0);
-                GameObject pos_nTmp = pTmp.GetChild(Random.Range(0, pTmp.childCount)).gameObject;
-                m.Set_Person(pos_nTmp);
+                Transform pickupPoint = m.missionRef.GetChild(0);
+                GameObject newPerson = pickupPoint.GetChild(Random.Range(0, pickupPoint.childCount)).gameObject;
+                m.Set_Person(newPerson);
 
                 m.person.transform.localPosition = Vector3.zero;
                 m.person.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);

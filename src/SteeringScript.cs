@@ -33,7 +33,7 @@ public class SteeringScript : MonoBehaviour
     private float steeringMobileTo;
 
     private Vector2 firstHitPos;
-    private float lastestAngle;
+    private float lastAngle;
     private int lastIndexAndroid;
 
     private float angle;
@@ -56,7 +56,7 @@ public class SteeringScript : MonoBehaviour
         rotateWheel = false;
 
         steeringMobile = 0;
-        lastestAngle = 0;
+        lastAngle = 0;
 
         lastIndexAndroid = -1;
 
@@ -108,7 +108,7 @@ public class SteeringScript : MonoBehaviour
             }
             if (rotateWheel)
             {
-                bool statement = true;
+                bool hasTouch = true;
                 Vector2 pos = Vector2.zero;
 
                 if (Input.touchCount > 0)
@@ -126,10 +126,10 @@ public class SteeringScript : MonoBehaviour
                 }
                 else
                 {
-                    statement = false;
+                    hasTouch = false;
                 }
 
-                if (statement)
+                if (hasTouch)
                 {
                     // Both vectors run from the wheel centre, one to the first touch and one to
                     // the current touch; the angle between them is how far the finger has turned
@@ -147,7 +147,7 @@ public class SteeringScript : MonoBehaviour
                     if (Mathf.Abs(angle) == maxAngle)
                     {
                         int sign = angle >= 0 ? 1 : -1;
-                        int signTmp = lastestAngle + angleTmp >= 0 ? 1 : -1;
+                        int signTmp = lastAngle + angleTmp >= 0 ? 1 : -1;
 
                         if (sign == signTmp)
                         {
@@ -165,9 +165,9 @@ public class SteeringScript : MonoBehaviour
                     // eulerAngles.z is 0..360, so values above 180 are shifted to -180..0; for
                     // example 350 becomes -10.
                     if (transform.rotation.eulerAngles.z <= 180)
-                        lastestAngle = angle = transform.rotation.eulerAngles.z;
+                        lastAngle = angle = transform.rotation.eulerAngles.z;
                     else
-                        lastestAngle = angle = transform.rotation.eulerAngles.z - 360;
+                        lastAngle = angle = transform.rotation.eulerAngles.z - 360;
 
                     lastIndexAndroid = -1;
                 }
@@ -180,13 +180,13 @@ public class SteeringScript : MonoBehaviour
                 {
                     float z = Mathf.MoveTowardsAngle(transform.rotation.eulerAngles.z, 0, Time.deltaTime * car.Get_Speed());
                     transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
-                    lastestAngle = angle = transform.rotation.eulerAngles.z;
+                    lastAngle = angle = transform.rotation.eulerAngles.z;
                 }
                 else
                 {
                     float z = Mathf.MoveTowardsAngle(transform.rotation.eulerAngles.z, 0, Time.deltaTime * car.Get_Speed());
                     transform.rotation = Quaternion.Euler(new Vector3(0, 0, z));
-                    lastestAngle = angle = transform.rotation.eulerAngles.z - 360;
+                    lastAngle = angle = transform.rotation.eulerAngles.z - 360;
                 }
                 steeringMobile = -angle / maxAngle;
 
@@ -210,7 +210,7 @@ public class SteeringScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Rotates the wheel to lastestAngle + angleNew, limited to ±maxAngle, and maps that onto
+    /// Rotates the wheel to lastAngle + angleNew, limited to ±maxAngle, and maps that onto
     /// steeringMobile in -1..1. The sign is flipped, so a positive z rotation steers left: 80
     /// degrees gives -0.5.
     /// </summary>
@@ -219,17 +219,17 @@ public class SteeringScript : MonoBehaviour
         // A NaN angle is skipped, which leaves the wheel and steering value unchanged.
         if (angle.ToString() != "NaN")
         {
-            if (Mathf.Abs(lastestAngle + angleNew) > maxAngle)
+            if (Mathf.Abs(lastAngle + angleNew) > maxAngle)
             {
-                int sign = lastestAngle + angleNew >= 0 ? 1 : -1;
+                int sign = lastAngle + angleNew >= 0 ? 1 : -1;
                 transform.rotation = Quaternion.Euler(new Vector3(0, 0, sign * maxAngle));
                 steeringMobile = -(sign * maxAngle) / maxAngle;
                 angle = sign * maxAngle;
             }
             else
             {
-                transform.rotation = Quaternion.Euler(new Vector3(0, 0, lastestAngle + angleNew));
-                steeringMobile = -(lastestAngle + angleNew) / maxAngle;
+                transform.rotation = Quaternion.Euler(new Vector3(0, 0, lastAngle + angleNew));
+                steeringMobile = -(lastAngle + angleNew) / maxAngle;
                 angle = angleNew;
             }
         }
